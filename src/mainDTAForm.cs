@@ -79,8 +79,6 @@ namespace Data_Transfer_Client_2023
 
                 if (setting["Subdomain"] == null)
                 {
-                    // Written as "Subdomain" here, while saveSettings reads "SubDomain";
-                    // appSettings keys are case-insensitive, so both refer to one entry.
                     setting.Add("Subdomain", "");
                     isModified = true;
                 }
@@ -173,15 +171,16 @@ namespace Data_Transfer_Client_2023
             txtMainOutput.Clear();
         }
         /// <summary>
-        /// Reads from ConfigurationManager.AppSettings, which only reflects disk changes after a
-        /// refresh of the section.
+        /// Reads the config file afresh, so the values Save has just written are seen; under Mono
+        /// RefreshSection does not reload ConfigurationManager.AppSettings.
         /// </summary>
         public void saveSettings(object sender, EventArgs e)
         {
-            subDomain = ConfigurationManager.AppSettings["SubDomain"];
-            inputFiles = ConfigurationManager.AppSettings["InputFiles"];
-            apiKey = ConfigurationManager.AppSettings["APIKey"];
-            autoUpload = ConfigurationManager.AppSettings["AutoUpload"];
+            KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings;
+            subDomain = settings["Subdomain"]?.Value;
+            inputFiles = settings["InputFiles"]?.Value;
+            apiKey = settings["APIKey"]?.Value;
+            autoUpload = settings["AutoUpload"]?.Value;
             this.Text = "Privefen - DTA - " + subDomain;
         }
 
