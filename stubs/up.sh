@@ -3,7 +3,7 @@
 # the Data Portal stand-in (stubs/DataPortal) on https://demo.dataportal.example through a test
 # certificate trusted system-wide. Safe to run again: it installs and starts only what is missing.
 set -e
-packages="mono-devel libmono-system-windows-forms4.0-cil libgdiplus xvfb ca-certificates-mono openssl"
+packages="mono-devel libmono-system-windows-forms4.0-cil libgdiplus xvfb ca-certificates-mono openssl curl"
 missing=""
 for p in $packages; do
     dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"
