@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Readies this Linux machine for the program: Mono with Windows Forms, an X display (Xvfb :99), and
 # the Data Portal stand-in (stubs/DataPortal) on https://demo.dataportal.example through a test
-# certificate trusted system-wide. Safe to run again: it installs and starts only what is missing.
+# certificate trusted system-wide, made once per machine in /var/lib/dataportal-stand-in. Safe to
+# run again: it installs and starts only what is missing.
 set -e
 packages="mono-devel libmono-system-windows-forms4.0-cil libgdiplus xvfb ca-certificates-mono openssl curl"
 missing=""
@@ -19,7 +20,7 @@ if ! pgrep -x Xvfb >/dev/null; then
 fi
 
 cd "$(dirname "$0")"
-certs=certs
+certs=/var/lib/dataportal-stand-in
 if [ ! -f $certs/server.crt ]; then
     mkdir -p $certs
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Data Portal stand-in test CA" \
@@ -39,8 +40,8 @@ grep -q " demo.dataportal.example" /etc/hosts || echo "127.0.0.1 demo.dataportal
 answers() { curl -s -o /dev/null --max-time 2 https://demo.dataportal.example/Modules/; }
 if ! answers; then
     dotnet build DataPortal -o DataPortal/bin/stand-in
-    Kestrel__Certificates__Default__Path=$PWD/$certs/server.crt \
-    Kestrel__Certificates__Default__KeyPath=$PWD/$certs/server.key \
+    Kestrel__Certificates__Default__Path=$certs/server.crt \
+    Kestrel__Certificates__Default__KeyPath=$certs/server.key \
         setsid nohup dotnet DataPortal/bin/stand-in/DataPortal.dll --urls https://127.0.0.1:443 \
         --contentRoot $PWD/DataPortal/bin/stand-in \
         > $certs/stand-in.log 2>&1 < /dev/null &
