@@ -122,7 +122,7 @@ namespace Data_Transfer_Client_2023
 
         private void ActionBtnBox_Click(object sender, TextBox e)
         {
-            FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
+            using FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
             DialogResult result = folderBrowserDialog.ShowDialog();
             string path = folderBrowserDialog.SelectedPath;
 
@@ -139,49 +139,64 @@ namespace Data_Transfer_Client_2023
             // The button is disabled while saving and turns green only after the file is written.
             btnSave.Enabled = false;
 
-            // Each key is removed before it is added again. Add on a key that already exists
-            // appends to the old value instead of replacing it.
-            settings.Remove("Subdomain");
-            settings.Remove("APIKey");
-            settings.Remove("AutoUpload");
-            settings.Add("Subdomain", txtSubdomain.Text);
-            settings.Add("APIKey", txtApiKey.Text);
-            settings.Add("AutoUpload", chckAutoUpload.Checked.ToString());
-
-
-            foreach (var Control in Controls.OfType<TextBox>())
+            // A folder that can't be made or a config that can't be written turns the button red;
+            // either way it is enabled again for another try.
+            try
             {
-                if (actions.Any(action => action.title == Control.Name))
+                // Each key is removed before it is added again. Add on a key that already exists
+                // appends to the old value instead of replacing it.
+                settings.Remove("Subdomain");
+                settings.Remove("APIKey");
+                settings.Remove("AutoUpload");
+                settings.Add("Subdomain", txtSubdomain.Text);
+                settings.Add("APIKey", txtApiKey.Text);
+                settings.Add("AutoUpload", chckAutoUpload.Checked.ToString());
+
+
+                foreach (var Control in Controls.OfType<TextBox>())
                 {
-                    settings.Remove(Control.Name);
-                    settings.Add(Control.Name, Control.Text);
-
-                    // Each watch folder gets Completed, Failed and Uploaded subfolders.
-                    // CreateDirectory also creates any missing parent folders.
-                    if (!Directory.Exists($"{Control.Text}/Completed"))
+                    if (actions.Any(action => action.title == Control.Name))
                     {
-                        Directory.CreateDirectory($"{Control.Text}/Completed");
-                    }
+                        settings.Remove(Control.Name);
+                        settings.Add(Control.Name, Control.Text);
 
-                    if (!Directory.Exists($"{Control.Text}/Failed"))
-                    {
-                        Directory.CreateDirectory($"{Control.Text}/Failed");
-                    }
+                        // An empty row has no folder, so no subfolders are made for it.
+                        if (Control.Text == "")
+                        {
+                            continue;
+                        }
 
-                    if (!Directory.Exists($"{Control.Text}/Uploaded"))
-                    {
-                        Directory.CreateDirectory($"{Control.Text}/Uploaded");
+                        // Each watch folder gets Completed, Failed and Uploaded subfolders.
+                        // CreateDirectory also creates any missing parent folders.
+                        if (!Directory.Exists($"{Control.Text}/Completed"))
+                        {
+                            Directory.CreateDirectory($"{Control.Text}/Completed");
+                        }
+
+                        if (!Directory.Exists($"{Control.Text}/Failed"))
+                        {
+                            Directory.CreateDirectory($"{Control.Text}/Failed");
+                        }
+
+                        if (!Directory.Exists($"{Control.Text}/Uploaded"))
+                        {
+                            Directory.CreateDirectory($"{Control.Text}/Uploaded");
+                        }
                     }
                 }
+
+                // Modified mode writes only the changed settings. RefreshSection makes later
+                // ConfigurationManager.AppSettings reads see the new values instead of cached ones.
+                config.Save(ConfigurationSaveMode.Modified);
+                ConfigurationManager.RefreshSection(config.AppSettings.SectionInformation.Name);
+
+                btnSave.BackColor = Color.LightGreen;
             }
-
-            // Modified mode writes only the changed settings. RefreshSection makes later
-            // ConfigurationManager.AppSettings reads see the new values instead of cached ones.
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection(config.AppSettings.SectionInformation.Name);
-
+            catch (Exception)
+            {
+                btnSave.BackColor = Color.Red;
+            }
             btnSave.Enabled = true;
-            btnSave.BackColor = Color.LightGreen;
         }
 
         private void btnClose_Click(object sender, EventArgs e)

@@ -123,6 +123,20 @@ namespace Data_Transfer_Client_2023.Tests
                     Assert.True(Directory.Exists(Path.Combine(orders, sub)), sub);
                     Assert.True(Directory.Exists(Path.Combine(stock, sub)), sub);
                 }
+
+                // A row left empty makes no folders at the root.
+                bool rootHadCompleted = Directory.Exists("/Completed");
+                panel.Controls["Stock"].Text = "";
+                panel.btnSave.PerformClick();
+                Assert.Equal(rootHadCompleted, Directory.Exists("/Completed"));
+
+                // A folder that can't be made turns Save red and leaves it enabled.
+                string notAFolder = Path.Combine(orders, "notes.txt");
+                File.WriteAllText(notAFolder, "");
+                panel.Controls["Stock"].Text = notAFolder;
+                Assert.Null(Record.Exception(() => panel.btnSave.PerformClick()));
+                Assert.True(panel.btnSave.Enabled);
+                Assert.Equal(Color.Red, panel.btnSave.BackColor);
             }
         }
 
