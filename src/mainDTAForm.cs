@@ -26,6 +26,7 @@ namespace Data_Transfer_Client_2023
         /// </summary>
         HttpClient httpClient = new HttpClient();
         List<ActionTypes> actionTypes = new List<ActionTypes>();
+        List<FileSystemWatcher> watchers = new List<FileSystemWatcher>();
 
         //Declare Events
         public event ValidConnectionEventHandler OnValidConnectionTest;
@@ -138,12 +139,12 @@ namespace Data_Transfer_Client_2023
         /// </summary>
         private void toolStripSetting_Click(object sender, EventArgs e)
         {
-            // Watchers are never added to Controls, so this loop finds none; watchers made by
-            // RunDTA keep running.
-            foreach (FileSystemWatcher watcher in this.Controls.OfType<FileSystemWatcher>())
+            // Watching stops while the panel is open; Close starts it again through RunDTA.
+            foreach (FileSystemWatcher watcher in watchers)
             {
                 watcher.Dispose();
             }
+            watchers.Clear();
             toolStripMenu.Enabled = false;
             toolStripSetting.Enabled = false;
             toolStripSetting.Checked = false;
@@ -153,15 +154,30 @@ namespace Data_Transfer_Client_2023
             connMenu.BringToFront();
             connMenu.Location = new Point(70, 45);
 
-            // Handlers are added each time the panel opens, so the main form's events gain one
-            // more subscriber per opening.
+            // Handlers are added each time the panel opens; the panel's own are removed when it
+            // is disposed on Close.
             connMenu.btnSave.Click += saveSettings;
             connMenu.btnClose.Click += closeSettings;
             connMenu.btnClose.Click += RunDTA;
-            connMenu.btnTest.Click += testConnectionSyncronously;
+            // A failed test is shown by the Invalid event; its rethrow is for RunDTA, not the click.
+            connMenu.btnTest.Click += (s, args) =>
+            {
+                try
+                {
+                    testConnectionSyncronously(s, args);
+                }
+                catch (Exception)
+                {
+                }
+            };
             //Subsribe the events
             OnValidConnectionTest += connMenu.OnValidConnection;
             OnInvalidConnectionTest += connMenu.OnInvalidConnection;
+            connMenu.Disposed += (s, args) =>
+            {
+                OnValidConnectionTest -= connMenu.OnValidConnection;
+                OnInvalidConnectionTest -= connMenu.OnInvalidConnection;
+            };
 
             txtMainOutput.Hide();
 
@@ -194,8 +210,7 @@ namespace Data_Transfer_Client_2023
 
         /// <summary>
         /// Creates one FileSystemWatcher per action title and file extension, watching the folder
-        /// stored under that title's setting. Calling it again adds watchers alongside existing
-        /// ones.
+        /// stored under that title's setting. Opening the settings panel disposes them.
         /// </summary>
         private void RunDTA(object sender, EventArgs e)
         {
@@ -236,6 +251,7 @@ namespace Data_Transfer_Client_2023
                                 {
                                     EnableRaisingEvents = true
                                 };
+                                watchers.Add(FileWatcher);
 
                                 // For example type "csv" gives filter "*.csv"; matching is done by
                                 // the watcher, not here.
@@ -285,17 +301,23 @@ namespace Data_Transfer_Client_2023
         private void FileWatcher_Created(object sender, FileSystemEventArgs e, string Title)
         {
             // Guards against duplicate Created events for the same path while an upload or poll is
-            // in progress.
-            if (!filesToProcess.Contains(e.FullPath))
+            // in progress. The events arrive on several threads, so the check and add are one
+            // locked step.
+            bool isNew;
+            lock (filesToProcess)
             {
-                filesToProcess.Add(e.FullPath);
+                isNew = !filesToProcess.Contains(e.FullPath);
+                if (isNew) filesToProcess.Add(e.FullPath);
+            }
+            if (isNew)
+            {
                 try
                 {
                     // Runs the whole upload and poll on the watcher's thread pool thread, blocking
                     // it for up to about an hour.
                     if (sendFileToMake(e.Name, e.FullPath, Title))
                     {
-                        filesToProcess.Remove(e.FullPath);
+                        lock (filesToProcess) filesToProcess.Remove(e.FullPath);
                     }
                 }
                 catch (Exception ex)
@@ -389,7 +411,19 @@ namespace Data_Transfer_Client_2023
 
             try
             {
-                fileBytes = File.ReadAllBytes(filePath);
+                // Created fires as soon as a copy starts; the read waits until the writer lets go.
+                fileBytes = null;
+                while (fileBytes == null)
+                {
+                    try
+                    {
+                        fileBytes = File.ReadAllBytes(filePath);
+                    }
+                    catch (IOException) when (File.Exists(filePath))
+                    {
+                        Thread.Sleep(1000);
+                    }
+                }
                 // This id is the only link between the upload and later status polls.
                 Guid guid = Guid.NewGuid();
 
@@ -439,10 +473,14 @@ namespace Data_Transfer_Client_2023
                                 location = location + "\\Uploaded\\" + file_info.Name;
 
                                 // If a file of that name is already in Uploaded, the source stays
-                                // put, but later moves still use location as their source.
+                                // put, and later moves take it from there.
                                 if (!File.Exists(location))
                                 {
                                     File.Move(filePath, location);
+                                }
+                                else
+                                {
+                                    location = filePath;
                                 }
 
                             }

@@ -27,7 +27,7 @@ namespace Data_Transfer_Client_2023.models
         {
             string subDomain;
             string apiKey;
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             try
             {
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);

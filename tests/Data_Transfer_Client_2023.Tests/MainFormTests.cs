@@ -157,7 +157,7 @@ namespace Data_Transfer_Client_2023.Tests
             {
                 connectionMenu panel = OpenSettings(form);
                 ToolbarItem(form, "toolStripClear").PerformClick();
-                Record.Exception(() => panel.btnTest.PerformClick());
+                panel.btnTest.PerformClick();
                 Assert.Equal(Color.Red, panel.btnTest.BackColor);
                 Assert.Contains("Could not connect", Log(form));
             }
@@ -176,16 +176,33 @@ namespace Data_Transfer_Client_2023.Tests
                 panel.btnClose.PerformClick();
                 Assert.Empty(form.Controls.OfType<connectionMenu>());
                 Assert.True(form.Controls["txtMainOutput"].Visible);
+                // Opening the panel again and closing it watches each folder once, not twice.
+                OpenSettings(form).btnClose.PerformClick();
 
+                // A file of the same name already in Uploaded stays there.
+                File.WriteAllText(Path.Combine(orders, "Uploaded", "lines.csv"), "old");
                 string outside = NewFolder();
                 File.WriteAllText(Path.Combine(outside, "lines.csv"), "id,qty\n1,2\n");
                 File.WriteAllText(Path.Combine(outside, "empty.csv"), "");
                 File.Move(Path.Combine(outside, "lines.csv"), Path.Combine(orders, "lines.csv"));
                 File.Move(Path.Combine(outside, "empty.csv"), Path.Combine(orders, "empty.csv"));
 
+                // A file still being written when it appears is sent once its writer closes it.
+                using (var growing = new StreamWriter(new FileStream(Path.Combine(orders, "growing.csv"), FileMode.CreateNew, FileAccess.Write, FileShare.None)) { AutoFlush = true })
+                {
+                    growing.Write("id,qty\n");
+                    Assert.True(WaitFor(() => Log(form).Contains("growing.csv To our servers")), Log(form));
+                    Thread.Sleep(1000);
+                    growing.Write("3,4\n");
+                }
+
                 Assert.True(WaitFor(() => File.Exists(Path.Combine(orders, "Completed", "lines.csv"))
-                    && File.Exists(Path.Combine(orders, "Failed", "empty.csv"))), Log(form));
+                    && File.Exists(Path.Combine(orders, "Failed", "empty.csv"))
+                    && File.Exists(Path.Combine(orders, "Completed", "growing.csv"))), Log(form));
                 Assert.True(WaitFor(() => Log(form).Contains("Completed!") && Log(form).Contains("File is empty")), Log(form));
+                Assert.Equal("id,qty\n1,2\n", File.ReadAllText(Path.Combine(orders, "Completed", "lines.csv")));
+                Assert.Equal("old", File.ReadAllText(Path.Combine(orders, "Uploaded", "lines.csv")));
+                Assert.DoesNotContain("already been / being processed", Log(form));
             }
         }
 
