@@ -107,7 +107,7 @@ namespace Data_Transfer_Client_2023
                         actionBtnBox.Visible = true;
                         // The lambda captures this iteration's text box, so each "..." button
                         // fills only its own row.
-                        actionBtnBox.Click += (sende, e) => ActionBtnBox_Click(this, actionTextBox);
+                        actionBtnBox.Click += (sender, e) => ActionBtnBox_Click(this, actionTextBox);
                         actionBtnBox.BringToFront();
 
 
@@ -120,7 +120,7 @@ namespace Data_Transfer_Client_2023
             }
         }
 
-        private void ActionBtnBox_Click(object sender, TextBox e)
+        private void ActionBtnBox_Click(object sender, TextBox actionTextBox)
         {
             using FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
             DialogResult result = folderBrowserDialog.ShowDialog();
@@ -128,7 +128,7 @@ namespace Data_Transfer_Client_2023
 
             if (result == DialogResult.OK && path != null)
             {
-                e.Text = path;
+                actionTextBox.Text = path;
             }
         }
 

@@ -257,17 +257,17 @@ namespace Data_Transfer_Client_2023
                                 // the watcher, not here.
                                 string filetypeToWatch = "*." + type;
                                 FileWatcher.Filter = (filetypeToWatch);
-                                FileWatcher.Created += (object sender, FileSystemEventArgs EventArgs) =>
+                                FileWatcher.Created += (object sender, FileSystemEventArgs args) =>
                                 {
-                                    FileWatcher_Created(sender, EventArgs, action.name);
+                                    FileWatcher_Created(sender, args, action.name);
                                 };
-                                FileWatcher.Deleted += (object sender, FileSystemEventArgs EventArgs) =>
+                                FileWatcher.Deleted += (object sender, FileSystemEventArgs args) =>
                                 {
-                                    FileWatcher_Deleted(sender, EventArgs, action.name);
+                                    FileWatcher_Deleted(sender, args, action.name);
                                 };
-                                FileWatcher.Changed += (object sender, FileSystemEventArgs EventArgs) =>
+                                FileWatcher.Changed += (object sender, FileSystemEventArgs args) =>
                                 {
-                                    FileWatcher_Changed(sender, EventArgs, action.name);
+                                    FileWatcher_Changed(sender, args, action.name);
                                 };
                             }
 
@@ -290,15 +290,15 @@ namespace Data_Transfer_Client_2023
             }
         }
 
-        private void FileWatcher_Changed(object sender, FileSystemEventArgs e, string Title)
+        private void FileWatcher_Changed(object sender, FileSystemEventArgs e, string actionName)
         {
         }
-        private void FileWatcher_Deleted(object sender, FileSystemEventArgs e, string Title)
+        private void FileWatcher_Deleted(object sender, FileSystemEventArgs e, string actionName)
         {
         }
         // Watches the specified input Folder for new file creations.
         // Updates the UI to show the file has been handled. 
-        private void FileWatcher_Created(object sender, FileSystemEventArgs e, string Title)
+        private void FileWatcher_Created(object sender, FileSystemEventArgs e, string actionName)
         {
             // Guards against duplicate Created events for the same path while an upload or poll is
             // in progress. The events arrive on several threads, so the check and add are one
@@ -315,7 +315,7 @@ namespace Data_Transfer_Client_2023
                 {
                     // Runs the whole upload and poll on the watcher's thread pool thread, blocking
                     // it for up to about an hour.
-                    if (sendFileToMake(e.Name, e.FullPath, Title))
+                    if (sendFileToMake(e.Name, e.FullPath, actionName))
                     {
                         lock (filesToProcess) filesToProcess.Remove(e.FullPath);
                     }
@@ -401,7 +401,7 @@ namespace Data_Transfer_Client_2023
         /// status by that id, and moves it on to Completed or Failed. Target folders sit beside the
         /// file and must exist, else the move throws.
         /// </summary>
-        public bool sendFileToMake(string FileName, string filePath, string Title)
+        public bool sendFileToMake(string FileName, string filePath, string actionName)
         {
             WriteTextSafe("Sending " + filePath + " To our servers...\n");
 
@@ -431,7 +431,7 @@ namespace Data_Transfer_Client_2023
                 contentJson.Add("secretKey", apiKey);
                 contentJson.Add("requestId", guid.ToString());
                 contentJson.Add("fileName", FileName);
-                contentJson.Add("actionName", Title);
+                contentJson.Add("actionName", actionName);
                 contentJson.Add("payload", Convert.ToBase64String(fileBytes));
 
 
