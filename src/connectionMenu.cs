@@ -17,7 +17,7 @@ namespace Data_Transfer_Client_2023
         /// </summary>
         Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
         public List<ActionTypes> actions = new List<ActionTypes>();
-        public bool connection = new bool();
+        public bool connection;
 
         public connectionMenu()
         {

@@ -256,7 +256,7 @@ namespace Data_Transfer_Client_2023
                                 // For example type "csv" gives filter "*.csv"; matching is done by
                                 // the watcher, not here.
                                 string filetypeToWatch = "*." + type;
-                                FileWatcher.Filter = (filetypeToWatch);
+                                FileWatcher.Filter = filetypeToWatch;
                                 FileWatcher.Created += (object sender, FileSystemEventArgs args) =>
                                 {
                                     FileWatcher_Created(sender, args, action.name);
@@ -388,8 +388,7 @@ namespace Data_Transfer_Client_2023
             // Invoke will create a delegate action, so the action can be passed to the UI controller to do. 
             if (txtMainOutput.InvokeRequired)
             {
-                var ThredSafe = new Action(() => WriteTextSafe(DateTime.Now.ToString() + " - " + text));
-                txtMainOutput.Invoke(ThredSafe);
+                txtMainOutput.Invoke(new Action(() => WriteTextSafe(DateTime.Now.ToString() + " - " + text)));
             }
             else
             {
@@ -467,7 +466,6 @@ namespace Data_Transfer_Client_2023
                                 // becomes "C:\In\\Uploaded\a.csv"; Windows accepts the doubled
                                 // separator.
                                 int start = filePath.Length - file_info.Name.Length;
-                                int end = filePath.Length;
 
                                 location = filePath.Remove(start);
                                 location = location + "\\Uploaded\\" + file_info.Name;
@@ -529,7 +527,6 @@ namespace Data_Transfer_Client_2023
 
                                     FileInfo file_info = new FileInfo(filePath);
                                     int start = filePath.Length - file_info.Name.Length;
-                                    int end = filePath.Length;
 
                                     string completedLocation = filePath.Remove(start);
                                     completedLocation = completedLocation + "\\Completed\\" + file_info.Name;
@@ -547,7 +544,6 @@ namespace Data_Transfer_Client_2023
                                     WriteTextSafe("if the error persists please contact support!\n");
                                     FileInfo file_info = new FileInfo(filePath);
                                     int start = filePath.Length - file_info.Name.Length;
-                                    int end = filePath.Length;
 
                                     string failedLocation = filePath.Remove(start);
                                     failedLocation = failedLocation + "\\Failed\\" + file_info.Name;
@@ -579,7 +575,6 @@ namespace Data_Transfer_Client_2023
                             }
                             FileInfo file_info = new FileInfo(filePath);
                             int start = filePath.Length - file_info.Name.Length;
-                            int end = filePath.Length;
 
                             location = filePath.Remove(start);
                             location = location + "\\Failed\\" + file_info.Name;
@@ -631,8 +626,7 @@ namespace Data_Transfer_Client_2023
 
                 using (StreamReader reader = new StreamReader(response))
                 {
-                    string result = reader.ReadToEnd();
-                    return result;
+                    return reader.ReadToEnd();
                 }
 
             });
